@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.util;
 using System.Windows.Forms;
 using GrxCAD.Runtime;
 using GrxCAD.ApplicationServices;
@@ -10,6 +11,8 @@ using GrxCAD.EditorInput;
 using iTextSharp;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Application = GrxCAD.ApplicationServices.Application;
+using Document = GrxCAD.ApplicationServices.Document;
 
 namespace GCAD2023P
 {
@@ -64,7 +67,7 @@ namespace GCAD2023P
 			iTextSharp.text.pdf.PdfCopy pdfCopy = null;
 			//2.循环pdf文件
 			int pages = 0;
-			List<Dictionary<string, object>> TreeNode = new List<Dictionary<string, object>>();
+			List<INullValueDictionary<string, object>> TreeNode = new List<INullValueDictionary<string, object>>();
 			// Each source file adds one bookmark per page, all titled with that file's name and
 			// pointing at the running page count, so a file that ends at page 3 makes the next
 			// file's first bookmark read "4 Fit".
@@ -104,7 +107,7 @@ namespace GCAD2023P
 					page = pdfCopy.GetImportedPage(reader, j);//导出第j页
 					pdfCopy.AddPage(page);//添加到输出Pdf文件中去
 					pages++;
-					Dictionary<string, object> subChapter = new Dictionary<string, object>
+					INullValueDictionary<string, object> subChapter = new NullValueDictionary<string, object>
 					{
 						["Action"] = "GoTo",
 						["Title"] = names[i],
