@@ -38,7 +38,7 @@ namespace GrxCAD.ApplicationServices
 
 	public class DocumentCollection
 	{
-		public Document MdiActiveDocument { get; set; } = new Document();
+		public Document MdiActiveDocument { get; set; }
 	}
 
 	public class Document
