@@ -65,6 +65,7 @@ namespace GCAD2023P
 			iTextSharp.text.Document doc = new iTextSharp.text.Document();
 			iTextSharp.text.pdf.PdfImportedPage page = null;
 			iTextSharp.text.pdf.PdfCopy pdfCopy = null;
+			FileStream output = null;
 			//2.循环pdf文件
 			int pages = 0;
 			List<INullValueDictionary<string, object>> TreeNode = new List<INullValueDictionary<string, object>>();
@@ -97,15 +98,27 @@ namespace GCAD2023P
 				if (i == 0)
 				{
 					doc = new iTextSharp.text.Document(reader.GetPageSizeWithRotation(1));//获取第一页大小为输出Pdf的Document大小
-					pdfCopy = new iTextSharp.text.pdf.PdfCopy(doc, new FileStream(outputPdf, FileMode.Create));
+					pdfCopy = new iTextSharp.text.pdf.PdfCopy(doc, output = new FileStream(outputPdf, FileMode.Create));
 					doc.Open();	//打开Pdf，供后续的写功能
 				}//If
 
 				//特别注意! 这个循环要放到第一个Pdf读取后再执行
 				for (int j = 1; j <= n1; j++)
 				{
-					page = pdfCopy.GetImportedPage(reader, j);//导出第j页
-					pdfCopy.AddPage(page);//添加到输出Pdf文件中去
+					try
+					{
+						page = pdfCopy.GetImportedPage(reader, j);//导出第j页
+						pdfCopy.AddPage(page);//添加到输出Pdf文件中去
+					}
+					catch
+					{
+						// e.g. a copy-protected file: the output may have no page yet, so doc.Close() would throw
+						reader.Close();
+						output.Close();
+						File.Delete(outputPdf);
+						MessageBox.Show("文件< " + sourcePdfs[i] + " >出错，无法合并!\n\n可能原因：\n\n      1、该文件生成出错\n\n      2、电脑上装有加密软件，导致该文件被加密", "MPR2提示");
+						return;
+					}//Catch
 					pages++;
 					INullValueDictionary<string, object> subChapter = new NullValueDictionary<string, object>
 					{

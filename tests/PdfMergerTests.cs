@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -32,11 +33,13 @@ public class PdfMergerTests : IDisposable
 		Directory.Delete(dir, true);
 	}
 
-	string MakePdf(string name, int pages)
+	string MakePdf(string name, int pages, string owner = null)
 	{
 		string path = Path.Combine(dir, name);
 		Document doc = new Document();
-		PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+		PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+		if (owner != null)
+			writer.SetEncryption(null, Encoding.ASCII.GetBytes(owner), PdfWriter.ALLOW_PRINTING, PdfWriter.STANDARD_ENCRYPTION_128);
 		doc.Open();
 		for (int i = 1; i <= pages; i++)
 		{
@@ -73,9 +76,14 @@ public class PdfMergerTests : IDisposable
 	public void UnreadableSourceShowsMessageAndLeavesNoOutput()
 	{
 		string output = Path.Combine(dir, "out.pdf");
-		Example.Program.Main(new[] { output, MakePdf("a.pdf", 1), "A", Path.Combine(dir, "missing.pdf"), "B" });
+		// a file that can't be opened, then one that opens but whose pages can't be copied
+		foreach (string[] args in new[] { new[] { output, MakePdf("a.pdf", 1), "A", Path.Combine(dir, "missing.pdf"), "B" }, new[] { output, MakePdf("p.pdf", 1, "owner"), "P" } })
+		{
+			caption = null;
+			Example.Program.Main(args);
 
-		Assert.Equal("MPR2提示", caption);
-		Assert.False(File.Exists(output));
+			Assert.Equal("MPR2提示", caption);
+			Assert.False(File.Exists(output));
+		}
 	}
 }
